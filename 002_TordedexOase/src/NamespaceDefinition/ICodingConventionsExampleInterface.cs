@@ -1,0 +1,7 @@
+namespace Tordedex.Oase.NamespaceDefinition
+{
+	/// <summary>
+	/// Marker interface for the conventions example.
+	/// </summary>
+	public interface ICodingConventionsExampleInterface { }
+}
