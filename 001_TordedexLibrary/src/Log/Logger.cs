@@ -50,23 +50,24 @@ namespace Tordedex.Library.Log
 		{ 	
             bool prevPrefixState = GetInstance().UsePrefix;
             GetInstance().UsePrefix = false;
+			GetInstance().Log(LogLevel.VERBOSE, Message);
 			GetInstance().UsePrefix = prevPrefixState;
 		}
 		
 		[Conditional("OASE_LOG_DEBUG")]
-		public static void Debug(object Message) { }
+		public static void Debug(object Message) { GetInstance().Log(LogLevel.DEBUG, Message); }
 
         [Conditional("OASE_LOG_INFO")]
-        public static void Info(object Message) { }
+        public static void Info(object Message) { GetInstance().Log(LogLevel.INFO, Message); }
 		
 		[Conditional("OASE_LOG_WARNING")]
-        public static void Warning(object Message) { }
+        public static void Warning(object Message) { GetInstance().Log(LogLevel.WARN, Message); }
 
         [Conditional("OASE_LOG_ERROR")]
-        public static void Error(object Message) { }
+        public static void Error(object Message) { GetInstance().Log(LogLevel.ERROR, Message); }
 
         [Conditional("OASE_LOG_FATAL")]
-        public static void Fatal(object Message) { }
+        public static void Fatal(object Message) { GetInstance().Log(LogLevel.FATAL, Message); }
 
         public static void AddListener(Action<LogLevel, object> listener) {
 			GetInstance().LogListener.Add (listener);

@@ -111,15 +111,15 @@ namespace Tordedex.Library.Web
 
 				// StatusChanged always fires before Completed. Each On method also stops the
 				// timeout timer.
-				if (!request.Timedout && request.HttpResponse.StatusCode != 0)
+				if (!request.Timedout && request.Response.HttpStatus != 0)
 					request.OnStatusChanged();
 
-				if (!request.Timedout && request.HttpResponse.StatusCode < HttpStatusCode.BadRequest && request.HttpResponse.StatusCode != 0)
+				if (!request.Timedout && request.Response.HttpStatus < HttpStatusCode.BadRequest && request.Response.HttpStatus != 0)
 				{
 					request.OnCompleted();
 					request.OnSucceeded();
 				}
-				else if (!request.Timedout && (request.HttpResponse.StatusCode >= HttpStatusCode.BadRequest || request.HttpResponse.StatusCode == 0))
+				else if (!request.Timedout && (request.Response.HttpStatus >= HttpStatusCode.BadRequest || request.Response.HttpStatus == 0))
 				{
 					request.OnCompleted();
 					request.OnFailed();
@@ -368,8 +368,22 @@ namespace Tordedex.Library.Web
 			Aborted = null;
 		}
 
+		/// <summary>
+		/// Sends the same Body again on a fresh HttpWebRequest to the same Url, with the previous
+		/// request's Method, ContentType, UserAgent and Credentials.
+		/// </summary>
 		public virtual void Resend()
 		{
+			Reset ();
+
+			var previous = HttpRequest;
+			HttpRequest = (HttpWebRequest) System.Net.WebRequest.Create(Url);
+			Method = previous.Method;
+			ContentType = previous.ContentType;
+			UserAgent = previous.UserAgent;
+			Credentials = previous.Credentials;
+
+			Send ();
 		}
 
 		public virtual void Send(string body) 
