@@ -1,0 +1,3 @@
+namespace Tordedex.Oase.Data {
+    public delegate void DataModelChangedEventHandler<T>(object sender, DataModelChangedEvent<T> e);
+}
