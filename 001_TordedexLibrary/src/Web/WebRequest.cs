@@ -103,7 +103,6 @@ namespace Tordedex.Library.Web
 				request.Response.HttpStatus = request.HttpResponse.StatusCode;
 
 				httpResposeStream.Close();
-				request.HttpResponse.Close();
 
 				// This is cleared before any event is raised. A handler can then call Dispose
 				// without it turning into Abort.
@@ -166,8 +165,6 @@ namespace Tordedex.Library.Web
 				request.HttpResponse = httpResponse;
 				request.Response.StatusType = WebResponseStatusType.HttpStatus;
 				request.Response.HttpStatus = httpResponse.StatusCode;
-
-				httpResponse.Close();
 			}
 			else // That means the request was not completed
 			{

@@ -64,6 +64,7 @@ namespace Tordedex.Tests.Library
 			if (path == "/count") body = "answer " + Interlocked.Increment(ref _counted);
 			if (path == "/missing") context.Response.StatusCode = 404;
 			if (path == "/slow") await Task.Delay(5000);
+			context.Response.ContentType = "text/plain";
 
 			try
 			{
@@ -85,6 +86,13 @@ namespace Tordedex.Tests.Library
 			return events;
 		}
 
+		// Reads the header-related properties inside the handler, as a user would.
+		private static string Headers(WebRequestEventArgs e)
+		{
+			try { return e.Response.StatusDescription + " " + e.Response.ContentType + " " + e.Response.Method; }
+			catch (Exception ex) { return ex.GetType().Name; }
+		}
+
 		private static string Next(BlockingCollection<string> events)
 		{
 			string next;
@@ -97,11 +105,13 @@ namespace Tordedex.Tests.Library
 		{
 			var request = new WebRequest(_baseUrl + "hello");
 			var events = Record(request);
+			request.Succeeded += (sender, e) => events.Add(Headers(e));
 			request.Send();
 
 			Assert.Equal("StatusChanged", Next(events));
 			Assert.Equal("Completed", Next(events));
 			Assert.Equal("Succeeded OK 200 GET /hello", Next(events));
+			Assert.Equal("OK text/plain GET", Next(events));
 			Assert.Equal(HttpStatusCode.OK, request.Response.HttpStatus);
 		}
 
@@ -123,11 +133,13 @@ namespace Tordedex.Tests.Library
 		{
 			var request = new WebRequest(_baseUrl + "missing");
 			var events = Record(request);
+			request.Failed += (sender, e) => events.Add(Headers(e));
 			request.Send();
 
 			Assert.Equal("StatusChanged", Next(events));
 			Assert.Equal("Completed", Next(events));
 			Assert.StartsWith("Failed", Next(events));
+			Assert.Equal("Not Found text/plain GET", Next(events));
 			Assert.Equal(WebResponseStatusType.HttpStatus, request.Response.StatusType);
 			Assert.Equal(HttpStatusCode.NotFound, request.Response.HttpStatus);
 			Assert.Throws<InvalidOperationException>(() => request.Send());
