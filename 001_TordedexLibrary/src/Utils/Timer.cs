@@ -46,7 +46,7 @@ namespace Tordedex.Library.Utils
 			public float EndTime   { get; private set; }
 			public float ElapsedTime { get; private set; }
 			public float RemainingTime { 
-				get { return EndTime - ElapsedTime; }
+				get { return Duration - ElapsedTime; }
 			}
 
 			public int Ticks { get; private set; }
@@ -149,12 +149,12 @@ namespace Tordedex.Library.Utils
 			internal bool IsNext(float time)
 			{
 				// While ignored, _lastTick does not advance, so the first TickDelta after Resume
-				// spans the whole pause.
+				// spans the whole pause. The first tick also waits for the delay.
 				if (Ignore) return false;
 
 				TickDelta   = time - _lastTick;
 				_lastTick   = time;
-				bool result = _lastTickDelta - TickDelta >= Interval; 
+				bool result = _lastTickDelta - TickDelta >= Interval + (Ticks == 0 ? _delay : 0f); 
 
 				// ElapsedTime grows only when a tick fires.
 				ElapsedTime += result ? _lastTickDelta : 0f;
@@ -266,6 +266,7 @@ namespace Tordedex.Library.Utils
 		private List<TimerObject> _timers = new List<TimerObject>();
 		private float _tickTime = 0f;
 		private bool _pause = false;
+		private int _ticking = 0;
 		
 		#endregion
 		#region // Timer logic.
@@ -301,7 +302,10 @@ namespace Tordedex.Library.Utils
 		
 		private void Add(TimerObject timer)
 		{
-			_timers.Add(timer);
+			lock (_timers)
+			{
+				_timers.Add(timer);
+			}
 		}
 		
 		public void Remove(TimerObject timerObject)
@@ -317,11 +321,12 @@ namespace Tordedex.Library.Utils
 		
 		/// <summary>
 		/// Runs on the clock's thread. It iterates a snapshot so that Stop or Remove from a handler
-		/// does not modify the list during enumeration.
+		/// does not modify the list during enumeration. A clock tick that comes while the previous
+		/// one is still being processed is skipped, so no timer is processed twice at once.
 		/// </summary>
 		private void ClockTickHandle(float time)
 		{
-			if (_pause) return;
+			if (_pause || Interlocked.Exchange(ref _ticking, 1) == 1) return;
 			TimerObject[] remove;
 
 			lock(_timers)
@@ -349,6 +354,7 @@ namespace Tordedex.Library.Utils
 			// Updated after processing, so TimerObject.Time and Start inside handlers see the
 			// previous tick's time.
 			_tickTime = time;
+			_ticking = 0;
 		}
 		#endregion
 	}

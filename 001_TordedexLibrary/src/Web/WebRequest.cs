@@ -222,9 +222,10 @@ namespace Tordedex.Library.Web
 
 		/// <summary>
 		/// Reports Accepted whenever no HttpWebResponse exists, including after a timeout or a
-		/// connection failure.
+		/// connection failure. Otherwise it gives the code copied into Response, which stays
+		/// readable after the HttpWebResponse is closed.
 		/// </summary>
-		public HttpStatusCode StatusCode { get { return HttpResponse != null ? HttpResponse.StatusCode : HttpStatusCode.Accepted; } }
+		public HttpStatusCode StatusCode { get { return HttpResponse != null && Response != null ? Response.HttpStatus : HttpStatusCode.Accepted; } }
 
 		#endregion
 		#region General properties
@@ -453,10 +454,11 @@ namespace Tordedex.Library.Web
 
 		protected virtual void ResetTimeoutTimer()
 		{
-			if (_timeoutTimer != null)
+			// Taken in one step, so two threads cannot both dispose it.
+			var timer = Interlocked.Exchange(ref _timeoutTimer, null);
+			if (timer != null)
 			{
-				_timeoutTimer.Dispose ();
-				_timeoutTimer = null;
+				timer.Dispose ();
 			}
 		}
 
@@ -470,6 +472,8 @@ namespace Tordedex.Library.Web
 			Timedout = true;
 			HttpRequest.Abort ();
 			ResetTimeoutTimer ();
+			// Cleared before Failed is raised, as in GetResponseHandler.
+			_inProgress = false;
 
 			ErrorOnTimeout ();
 		}

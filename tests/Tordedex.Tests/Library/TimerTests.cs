@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Threading;
 using Tordedex.Library.Utils;
 using Xunit;
@@ -37,12 +38,28 @@ namespace Tordedex.Tests.Library
 			var elapsedCount = 0;
 			var elapsed = new ManualResetEventSlim();
 
-			Timer.Create(10, 3, timer => Interlocked.Increment(ref ticks), timer => { Interlocked.Increment(ref elapsedCount); elapsed.Set(); });
+			// The Elapsed handler outlasts many clock ticks, and still runs once.
+			Timer.Create(10, 3, timer => Interlocked.Increment(ref ticks), timer => { Interlocked.Increment(ref elapsedCount); Thread.Sleep(50); elapsed.Set(); });
 
 			Assert.True(elapsed.Wait(WaitMilliseconds));
 			WaitForAnotherTimer();
 			Assert.Equal(3, ticks);
 			Assert.Equal(1, elapsedCount);
+		}
+
+		[Fact]
+		public void DelayHoldsTheFirstTickAndRemainingTimeCountsDownFromTheDuration()
+		{
+			WaitForAnotherTimer();
+			var ticked = new ManualResetEventSlim();
+			var watch = Stopwatch.StartNew();
+			var delayed = Timer.Create(10, 1, 300, false);
+			delayed.Ticked += timer => { watch.Stop(); ticked.Set(); };
+			delayed.Start();
+
+			Assert.Equal(delayed.Duration, delayed.RemainingTime, 3);
+			Assert.True(ticked.Wait(WaitMilliseconds));
+			Assert.True(watch.ElapsedMilliseconds >= 250, "ticked after " + watch.ElapsedMilliseconds + " ms");
 		}
 
 		[Fact]

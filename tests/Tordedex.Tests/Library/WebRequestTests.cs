@@ -113,6 +113,10 @@ namespace Tordedex.Tests.Library
 			Assert.Equal("Succeeded OK 200 GET /hello", Next(events));
 			Assert.Equal("OK text/plain GET", Next(events));
 			Assert.Equal(HttpStatusCode.OK, request.Response.HttpStatus);
+
+			// Once the response is closed (Headers then gives null), StatusCode still gives the code.
+			SpinWait.SpinUntil(() => request.Response.Headers == null, WaitMilliseconds);
+			Assert.Equal(HttpStatusCode.OK, request.StatusCode);
 		}
 
 		[Fact]
@@ -164,10 +168,12 @@ namespace Tordedex.Tests.Library
 			var request = new WebRequest(_baseUrl + "slow");
 			var events = Record(request);
 			request.Timeout = 1;
+			// A Failed handler may dispose the request: it is no longer in progress, so no Aborted.
+			request.Failed += (sender, e) => { events.Add(e.Response.HttpStatus + ", then Dispose"); request.Dispose(); };
 			request.Send();
 
 			Assert.Equal("Failed RequestTimeout 408", Next(events));
-			Assert.Equal(HttpStatusCode.RequestTimeout, request.Response.HttpStatus);
+			Assert.Equal("RequestTimeout, then Dispose", Next(events));
 			Assert.False(events.TryTake(out _, 500));
 		}
 
