@@ -46,6 +46,8 @@ namespace Tordedex.Oase.Commands
 
 		public override void Reset()
 		{
+			// A sub-command still running must not advance the reset macro when it finishes.
+			if (CurrentSubCommand != null) CurrentSubCommand.Executed -= SubCommandExecutedHandle;
 			Commands.Clear();
 			CurrentSubCommand = null;
 			base.Reset();

@@ -115,8 +115,8 @@ namespace Tordedex.Oase.Core
 			catch (Exception e)
 			{
 				// Any failed lookup is turned into a KeyNotFoundException that names the missing
-				// type.
-				throw new KeyNotFoundException("No Factory Entry found for '" + typeof(T).Name + "'. Maybe a missing FactoryEntryAttribute binding.", e.InnerException);
+				// type, with the failure itself as its inner exception.
+				throw new KeyNotFoundException("No Factory Entry found for '" + typeof(T).Name + "'. Maybe a missing FactoryEntryAttribute binding.", e);
 			}
 
 			if (string.IsNullOrEmpty(name))

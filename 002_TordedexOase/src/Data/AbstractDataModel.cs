@@ -78,9 +78,9 @@ namespace Tordedex.Oase.Data {
         }
 
         public virtual void Reset() {
-            _changedProperties.Clear();
             ValueObject = new TIn();
             OnDataModelChanged();
+            _changedProperties.Clear();
             // OnDataModelChanged runs before the subscriptions are removed, so listeners still
             // receive the changes pending from before the Reset.
             PropertyChanged = null;

@@ -119,6 +119,18 @@ namespace Tordedex.Tests.Oase
 			context.Log.Clear();
 			context.Notify(new TestNote(Note.Macro, "go"));
 			Assert.Equal(new[] { "a settings go", "macro after a", "b settings go", "macro after b", "macro finished", "b executed", "b disposed", "a executed", "a disposed" }, context.Log);
+
+			// A macro reset while its sub-command runs is not advanced when that command finishes.
+			var held = new HeldCommand(context, "held");
+			var macro = new TestMacroCommand(context);
+			macro.Commands.Clear();
+			macro.AddCommand(held);
+			macro.Initialize("settings");
+			context.Log.Clear();
+			macro.Execute(new TestNote(Note.Macro, "go"));
+			macro.Reset();
+			held.Finish();
+			Assert.Equal(new[] { "held settings go", "held executed", "held disposed" }, context.Log);
 		}
 
 		[Fact]

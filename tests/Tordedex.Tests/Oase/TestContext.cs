@@ -165,6 +165,27 @@ namespace Tordedex.Tests.Oase
 	}
 
 	/// <summary>
+	/// Logs its execution like TestCommand, but finishes only when Finish is called.
+	/// </summary>
+	public class HeldCommand : TestCommand
+	{
+		public HeldCommand(TestContext context, string name) : base(context, name)
+		{
+		}
+
+		public override void Execute(INotification note)
+		{
+			if (ValidateIsExecuting(note)) return;
+			Context.Log.Add(Name + " " + InitSettings + " " + ((TestNote) note).Text);
+		}
+
+		public void Finish()
+		{
+			OnExecuted();
+		}
+	}
+
+	/// <summary>
 	/// Runs the commands a, skipped and b; ValidateNext refuses the one named skipped.
 	/// </summary>
 	public class TestMacroCommand : AbstractMacroCommand<TestContext, ContextIdentifier, object>
