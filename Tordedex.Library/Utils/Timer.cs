@@ -35,7 +35,7 @@ namespace Tordedex.Library.Utils
 			#region // Timer.TimerObject properties.
 
 			private readonly float  _delay;
-			private readonly int    _reputations;
+			private readonly int    _repetitions;
 			private float           _lastTickTime;
 			private float           _lastTickDelta;
 			
@@ -72,17 +72,17 @@ namespace Tordedex.Library.Utils
 			/// <summary>
 			/// Basic Constructor.
 			/// </summary>
-			/// <param name="interval">Tick inverval.</param>
-			/// <param name="reputations">Repettings.</param>
-			/// <param name="delay">Firew delay.</param>
-			internal TimerObject(int interval, int reputations, int delay)
+			/// <param name="interval">Tick interval.</param>
+			/// <param name="repetitions">Repetitions.</param>
+			/// <param name="delay">Delay before the first tick.</param>
+			internal TimerObject(int interval, int repetitions, int delay)
 			{
 				// Milliseconds become seconds with a floor of 0.01 s. For example, 250 gives 0.25
 				// and 5 gives 0.01.
 				Interval       = Math.Max(interval / 1000f, 0.01f);
 				TickDelta      = 0f;
 				// At least one repetition: zero or a negative count becomes 1.
-				_reputations   = Math.Max(reputations, 1);
+				_repetitions   = Math.Max(repetitions, 1);
 				
 				// Milliseconds become seconds, and a negative delay becomes 0.
 				_delay         = Math.Max(delay / 1000f, 0f);
@@ -106,7 +106,7 @@ namespace Tordedex.Library.Utils
 				StartTime      = Timer.GetInstance()._tickTime;
 				// Example: a delay of 0.5 s, an interval of 0.25 s and 4 repetitions give EndTime
 				// = StartTime + 1.5.
-				EndTime        = StartTime + _delay + Interval*_reputations;
+				EndTime        = StartTime + _delay + Interval*_repetitions;
 			}
 
 			/// <summary>
@@ -138,7 +138,7 @@ namespace Tordedex.Library.Utils
 			{
 				// Decided by the tick count alone: the timer is elapsed once Ticks reaches the
 				// repetition count.
-				return Ticks >= _reputations;
+				return Ticks >= _repetitions;
 			}
 			
 			/// <summary>
@@ -221,14 +221,14 @@ namespace Tordedex.Library.Utils
 		/// Auto-start alternative.
 		/// </summary>
 		/// <param name="interval"></param>
-		/// <param name="reputations"></param>
+		/// <param name="repetitions"></param>
 		/// <param name="tickHandler"></param>
 		/// <param name="elapsedHandler"></param>
 		/// <returns></returns>
-		public static TimerObject Create(int interval, int reputations = 1, TimerTickEventHandler tickHandler = null, TimerTickEventHandler elapsedHandler = null)
+		public static TimerObject Create(int interval, int repetitions = 1, TimerTickEventHandler tickHandler = null, TimerTickEventHandler elapsedHandler = null)
 		{
 			// Handlers are attached before Start.
-			TimerObject result = Timer.Create(interval, reputations, 0, false);
+			TimerObject result = Timer.Create(interval, repetitions, 0, false);
 
 			if (tickHandler != null) result.Ticked   += tickHandler;
 			if (elapsedHandler != null) result.Elapsed += elapsedHandler;
@@ -242,15 +242,15 @@ namespace Tordedex.Library.Utils
 		/// Timer factory method.
 		/// </summary>
 		/// <param name="interval"></param>
-		/// <param name="reputations"></param>
+		/// <param name="repetitions"></param>
 		/// <param name="delay"></param>
 		/// <param name="autoStart"></param>
 		/// <returns></returns>
-		public static TimerObject Create(int interval, int reputations = 1, int delay = 0, bool autoStart = false)
+		public static TimerObject Create(int interval, int repetitions = 1, int delay = 0, bool autoStart = false)
 		{
 			// Initialize must have been called with a clock first.
 			if (!GetInstance().IsInitialized) throw new InvalidOperationException("The Timer must be initialized to create TimerObject.");
-			TimerObject result = new TimerObject(interval, reputations, delay);
+			TimerObject result = new TimerObject(interval, repetitions, delay);
 			
 			GetInstance().Add(result);
 			if (autoStart) result.Start();
@@ -327,14 +327,14 @@ namespace Tordedex.Library.Utils
 		private void ClockTickHandle(float time)
 		{
 			if (_pause || Interlocked.Exchange(ref _ticking, 1) == 1) return;
-			TimerObject[] remove;
+			TimerObject[] snapshot;
 
 			lock(_timers)
 			{
-				remove = _timers.ToArray();
+				snapshot = _timers.ToArray();
 			}
 
-			foreach(var timer in remove)
+			foreach(var timer in snapshot)
 			{
 				if (timer.Ignore)
 				{

@@ -84,14 +84,14 @@ namespace Tordedex.Library.Web
 			if (request.Timedout)
 				return;
 
-			Stream             httpResposeStream = null;
+			Stream             httpResponseStream = null;
 			StreamReader       httpResponseReader = null;
 
 			try
 			{
 				request.HttpResponse = (HttpWebResponse) request.HttpRequest.EndGetResponse(result);
-				httpResposeStream = request.HttpResponse.GetResponseStream();
-				httpResponseReader = new StreamReader(httpResposeStream);
+				httpResponseStream = request.HttpResponse.GetResponseStream();
+				httpResponseReader = new StreamReader(httpResponseStream);
 
 				string responseString = httpResponseReader.ReadToEnd();
 				httpResponseReader.Close();
@@ -102,7 +102,7 @@ namespace Tordedex.Library.Web
 				request.Response.StatusType = WebResponseStatusType.HttpStatus;
 				request.Response.HttpStatus = request.HttpResponse.StatusCode;
 
-				httpResposeStream.Close();
+				httpResponseStream.Close();
 
 				// This is cleared before any event is raised. A handler can then call Dispose
 				// without it turning into Abort.
@@ -130,8 +130,8 @@ namespace Tordedex.Library.Web
 			}
 			finally
 			{
-				if (httpResposeStream != null)
-					httpResposeStream.Close ();
+				if (httpResponseStream != null)
+					httpResponseStream.Close ();
 				if (httpResponseReader != null)
 					httpResponseReader.Close ();
 				if (request.HttpResponse != null)
@@ -501,9 +501,9 @@ namespace Tordedex.Library.Web
 		/// Receives the flag set through WebRequestEventArgs.SupressEvents on Aborted,
 		/// StatusChanged and Completed args.
 		/// </summary>
-		protected virtual void SupressEventsHandler(bool _supressEvents) 
+		protected virtual void SupressEventsHandler(bool supressEvents) 
 		{
-			this._supressEvents = _supressEvents;
+			_supressEvents = supressEvents;
 		}
 
 		protected virtual void OnAborted()

@@ -40,7 +40,7 @@ namespace Tordedex.Oase.NamespaceDefinition
 		/// <summary>
 		/// Example description
 		/// </summary>
-		protected static string ProptectedStaticProperty { get; set; }
+		protected static string ProtectedStaticProperty { get; set; }
 		/// <summary>
 		/// Example description
 		/// </summary>
