@@ -52,7 +52,7 @@ namespace Tordedex.Library.Web
 				requestStream.Close ();
 
 #pragma warning disable 618
-				var response = request.HttpRequest.BeginGetResponse(GetResponseHandler, request);
+				request.HttpRequest.BeginGetResponse(GetResponseHandler, request);
 #pragma warning restore 618
 			}
 			catch (WebException we)
@@ -426,7 +426,7 @@ namespace Tordedex.Library.Web
 					Logger.Debug("Next: Requesting Request Stream");
 
 #pragma warning disable 618
-				var task = HttpRequest.BeginGetRequestStream(GetRequestStreamHandler, this);
+				HttpRequest.BeginGetRequestStream(GetRequestStreamHandler, this);
 #pragma warning restore 618
 			}
 			else // sending a body-less request
@@ -435,7 +435,7 @@ namespace Tordedex.Library.Web
 					Logger.Debug("Next: Requesting Response (body-less request)");
 
 #pragma warning disable 618
-				var task = HttpRequest.BeginGetResponse(GetResponseHandler, this);
+				HttpRequest.BeginGetResponse(GetResponseHandler, this);
 #pragma warning restore 618
 			}
 		}
@@ -446,10 +446,10 @@ namespace Tordedex.Library.Web
 			ResetTimeoutTimer ();
 			Timedout = false;
 
-			// One-shot timer: a period of -1 disables repeats. Its due time is Timeout seconds,
+			// One-shot timer: an infinite period disables repeats. Its due time is Timeout seconds,
 			// e.g. 15 gives 15000 ms. The callback runs on a thread-pool thread, so it can overlap
 			// the async callbacks.
-			_timeoutTimer = new Timer((state) => TimeoutTimerElapsed(this), this, Timeout * 1000, -1);
+			_timeoutTimer = new Timer((state) => TimeoutTimerElapsed(this), this, Timeout * 1000, System.Threading.Timeout.Infinite);
 		}
 
 		protected virtual void ResetTimeoutTimer()

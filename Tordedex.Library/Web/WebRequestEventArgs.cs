@@ -31,7 +31,6 @@ namespace Tordedex.Library.Web
 
 		public WebRequestEventArgs (WebRequest request): this(request, null)
 		{
-			;
 		}
 
 		protected internal WebRequestEventArgs(WebRequest request, WebRequest.SupressEventHandler handler)

@@ -41,7 +41,7 @@ namespace Tordedex.Oase.Commands
 
 			var parser = AttributeParser<TContext, TIdentifier, TComponent>.GetInstance(Context);
 			NotificationListeners.AddRange(parser.ParseDelegateInterestAttributes(this));
-			Add((INotificationListener<TContext>)this);
+			Add(this);
 
 			return this;
 		}
@@ -52,7 +52,7 @@ namespace Tordedex.Oase.Commands
 		/// </summary>
 		public override void Reset()
 		{
-			Remove((INotificationListener<TContext>)this);
+			Remove(this);
 			NotificationListeners.Clear();
 
 			InitSettings = null;
@@ -71,7 +71,7 @@ namespace Tordedex.Oase.Commands
 			{
 				// template. what to do, when dispose is called explicitly 
 			}
-			Remove((INotificationListener<TContext>)this);
+			Remove(this);
 			NotificationListeners.Clear();
 			_notificationListeners = null;
 
@@ -108,12 +108,12 @@ namespace Tordedex.Oase.Commands
 
 		public void Add(IInterest<TContext> listener)
 		{
-			((INotifier<TContext, TIdentifier, TComponent>)Context).Add(listener);
+			Context.Add(listener);
 		}
 
 		public void Add(List<IInterest<TContext>> listeners)
 		{
-			((INotifier<TContext, TIdentifier, TComponent>)Context).Add(listeners);
+			Context.Add(listeners);
 		}
 
 		/// <summary>
@@ -121,22 +121,22 @@ namespace Tordedex.Oase.Commands
 		/// </summary>
 		public void Add(INotificationListener<TContext> listener)
 		{
-			((INotifier<TContext, TIdentifier, TComponent>)Context).Add(listener.NotificationListeners);
+			Context.Add(listener.NotificationListeners);
 		}
 
 		public void Remove(IInterest<TContext> listener)
 		{
-			((INotifier<TContext, TIdentifier, TComponent>)Context).Remove(listener);
+			Context.Remove(listener);
 		}
 
 		public void Remove(List<IInterest<TContext>> listeners)
 		{
-			((INotifier<TContext, TIdentifier, TComponent>)Context).Remove(listeners);
+			Context.Remove(listeners);
 		}
 
 		public void Remove(INotificationListener<TContext> listener)
 		{
-			((INotifier<TContext, TIdentifier, TComponent>)Context).Remove(listener.NotificationListeners);
+			Context.Remove(listener.NotificationListeners);
 		}
 
 		public bool HasInterests(object noteType)

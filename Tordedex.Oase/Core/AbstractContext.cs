@@ -97,7 +97,7 @@ namespace Tordedex.Oase.Core
 			MediatorFactory = MediatorFactory<TContext, TIdentifier, TComponent>.GetInstance(Context).Inititalize(initSettings);
 			ProxyFactory = ProxyFactory<TContext, TIdentifier, TComponent>.GetInstance(Context).Inititalize(initSettings);
 			NotificationListeners.AddRange(parser.ParseDelegateInterestAttributes(this));
-			Add((INotificationListener<TContext>) this);
+			Add(this);
 
 			// Runs only after every factory and listener is in place.
 			parser.AfterContextInitialized();
@@ -122,7 +122,7 @@ namespace Tordedex.Oase.Core
 				ProxyFactory = null;
 			}
 			// Unregistering happens even when disposing is false.
-			Remove((INotificationListener<TContext>) this);
+			Remove(this);
 			NotificationListeners.Clear();
 			_notificationListeners = null;
 		}

@@ -128,7 +128,7 @@ namespace Tordedex.Oase.Core
 			}
 
 			// An existing instance is returned as is and initParam is ignored.
-			if (InstanceExists(name)) return (T) (object) InstanceEntryMap[name];
+			if (InstanceExists(name)) return (T) InstanceEntryMap[name];
 
 			var instance = (T) Activator.CreateInstance(typeof(T), ctorParams);
 			if (instance.Equals(null)) throw new InvalidOperationException("Trying to Create invalid generic instance. Expected: '" + typeof(T).FullName + "'; given: '" + typeEntry.Type.FullName + "'");

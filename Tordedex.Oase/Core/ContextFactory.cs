@@ -19,7 +19,7 @@ namespace Tordedex.Oase.Core
 
 			if (instance != null)
 			{
-				((IInitializable<TContext, TIdentifier, TComponent>) instance).Disposed += (disposedContext) => InstanceMap.Remove(((TContext) disposedContext).Identifier);
+				instance.Disposed += (disposedContext) => InstanceMap.Remove(((TContext) disposedContext).Identifier);
 				InstanceMap.Add(identifier, instance);
 			}
 

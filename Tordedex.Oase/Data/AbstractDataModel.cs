@@ -116,7 +116,7 @@ namespace Tordedex.Oase.Data {
                 return;
             var handler = ModelChanged;
             // Listeners get a copy, so the clear that follows does not empty the list they hold.
-            if (handler != null) handler(this, new DataModelChangedEvent<TOut>(this, new List<ChangedPropertyEntry>(_changedProperties.ToArray())));
+            if (handler != null) handler(this, new DataModelChangedEvent<TOut>(this, new List<ChangedPropertyEntry>(_changedProperties)));
             _changedProperties.Clear();
         }
 

@@ -46,13 +46,8 @@ namespace Tordedex.Oase.Data {
         }
 
         public T RemoveAt(int idx) {
-            T result;
-            try {
-                // A bad index throws before anything is removed, so no Removed event is raised.
-                result = Elements[idx];
-            } catch (Exception) {
-                throw;
-            }
+            // A bad index throws before anything is removed, so no Removed event is raised.
+            var result = Elements[idx];
             Elements.RemoveAt(idx);
             OnRemoved(result, idx);
             return result;
